@@ -92,6 +92,12 @@ namespace Nokia.TouchSettings
             this.WakeupGesture.StateLabelUnchecked = AppResources.NwwpDisplaytouchsettingsDoubleTapOffText;
             this.WakeupGesture.RegistryKey = this.TOUCH_WAKEUP_GESTURE_KEY;
             this.WakeupGesture.RegistryName = this.TOUCH_WAKEUP_ENABLED;
+
+            this.HapticHeader.Text = AppResources.NwwpDisplaytouchsettingsHapticText;
+            this.RestartMessageBox.TitleText = AppResources.NwwpDisplaytouchsettingsRestartTitleText;
+            this.RestartMessageBox.BodyText = AppResources.NwwpDisplaytouchsettingsRestartBodyText;
+            this.RestartMessageBox.Button1Text = AppResources.NwwpDisplaytouchsettingsRestartYesText;
+            this.RestartMessageBox.Button2Text = AppResources.NwwpDisplaytouchsettingsRestartNoText;
             
             // setup initial values to controls
             SetupControls();
