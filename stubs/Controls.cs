@@ -1,7 +1,6 @@
 // Stand-in for the phone's Silverlight controls (System.Windows.Controls and .Primitives): the
 // elements that the app's XAML places, with the input the phone gives them (a tap, a click).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace System.Windows.Controls
 {
