@@ -57,7 +57,13 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
             string path = resourceLocator.OriginalString;
-            Load(component, ReadXaml(component.GetType().Assembly, path.Substring(path.IndexOf("component/") + 10)));
+            var element = component as FrameworkElement;
+            if (element != null)
+            {
+                element.NameScope = new Dictionary<string, object>();
+            }
+
+            Fill(component, ReadXaml(component.GetType().Assembly, path.Substring(path.IndexOf("component/") + 10)), component);
         }
 
         internal static XElement ReadXaml(Assembly assembly, string name)
@@ -71,17 +77,6 @@ namespace System.Windows
         internal static string ClassOf(XElement root)
         {
             return (string)root.Attribute(XamlNamespace + "Class");
-        }
-
-        private static void Load(object component, XElement root)
-        {
-            var element = component as FrameworkElement;
-            if (element != null)
-            {
-                element.NameScope = new Dictionary<string, object>();
-            }
-
-            Fill(component, root, component);
         }
 
         private static object Create(XElement node, object component)
