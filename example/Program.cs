@@ -32,6 +32,9 @@ while ((line = Console.ReadLine()) != null)
 
     int index = 0;
     FrameworkElement target = words.Length > 1 ? Find(App.RootFrame, words[1]) : null;
+    ToggleButton toggle = First<ToggleButton>(target);
+    Button button = First<Button>(target);
+    ListPicker picker = First<ListPicker>(target);
     if (words[0] == "back" && words.Length == 1)
     {
         if (App.RootFrame.PressBackKey())
@@ -48,19 +51,18 @@ while ((line = Console.ReadLine()) != null)
     {
         PhoneApplicationService.Current.Activate();
     }
-    else if (words[0] == "tap" && words.Length == 2 && First<ToggleButton>(target) != null)
+    else if (words[0] == "tap" && words.Length == 2 && toggle != null)
     {
-        ToggleButton toggle = First<ToggleButton>(target);
         toggle.IsChecked = toggle.IsChecked != true;
     }
-    else if (words[0] == "tap" && words.Length == 2 && First<Button>(target) != null)
+    else if (words[0] == "tap" && words.Length == 2 && button != null)
     {
-        First<Button>(target).PerformClick();
+        button.PerformClick();
     }
-    else if (words[0] == "pick" && words.Length == 3 && First<ListPicker>(target) != null
-        && int.TryParse(words[2], out index) && index >= 0 && index < First<ListPicker>(target).Items.Count)
+    else if (words[0] == "pick" && words.Length == 3 && picker != null
+        && int.TryParse(words[2], out index) && index >= 0 && index < picker.Items.Count)
     {
-        First<ListPicker>(target).SelectedIndex = index;
+        picker.SelectedIndex = index;
     }
     else
     {

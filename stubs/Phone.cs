@@ -254,9 +254,10 @@ namespace Microsoft.Phone.Shell
 
         public void Deactivate()
         {
-            if (Page != null)
+            PhoneApplicationPage page = Page;
+            if (page != null)
             {
-                Page.OnNavigatingFrom(new NavigatingCancelEventArgs(new Uri("app://external/"), NavigationMode.New));
+                page.OnNavigatingFrom(new NavigatingCancelEventArgs(new Uri("app://external/"), NavigationMode.New));
             }
 
             if (this.Deactivated != null)
@@ -272,9 +273,10 @@ namespace Microsoft.Phone.Shell
                 this.Activated(this, new ActivatedEventArgs());
             }
 
-            if (Page != null)
+            PhoneApplicationPage page = Page;
+            if (page != null)
             {
-                Page.OnNavigatedTo(new NavigationEventArgs(new Uri("app://external/"), NavigationMode.Back, Page));
+                page.OnNavigatedTo(new NavigationEventArgs(new Uri("app://external/"), NavigationMode.Back, page));
             }
         }
 
