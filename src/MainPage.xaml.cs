@@ -317,7 +317,7 @@ namespace Nokia.TouchSettings
                 "Normal",
                 AppResources.NwwpDisplaytouchsettingsTouchOptionOffText.ToString().ToLower(),
                 this.TOUCH_SENSITIVITY_NORMAL,
-                AppResources.NwwpDisplaytouchsettingsTouchNoteOnText,
+                AppResources.NwwpDisplaytouchsettingsTouchNoteOffText,
                 true));
             this.TouchSensitivity.Items.Add(new MultiValueItem(
                 "High",

@@ -102,7 +102,7 @@ namespace Tests
 
             Assert.Equal(0, CTouchSettingsWinPRT.Registry[Sensitivity]);
             Assert.Equal(Visibility.Visible, page.TouchSensitivity.NoteTextBlock.Visibility);
-            Assert.Equal(AppResources.NwwpDisplaytouchsettingsTouchNoteOnText, page.TouchSensitivity.NoteTextBlock.Text);
+            Assert.Equal(AppResources.NwwpDisplaytouchsettingsTouchNoteOffText, page.TouchSensitivity.NoteTextBlock.Text);
             Assert.True(App.RootFrame.PressBackKey());
             Assert.Contains("LogUserActivity MainPage TouchSensitivity_Normal", AnalyticsHandle.Calls);
         }
