@@ -315,13 +315,13 @@ namespace Nokia.TouchSettings
             // for Normal and 1 for High.
             this.TouchSensitivity.Items.Add(new MultiValueItem(
                 "Normal",
-                AppResources.NwwpDisplaytouchsettingsTouchOptionOffText.ToString().ToLower(),
+                AppResources.NwwpDisplaytouchsettingsTouchOptionOffText.ToLower(),
                 this.TOUCH_SENSITIVITY_NORMAL,
                 AppResources.NwwpDisplaytouchsettingsTouchNoteOffText,
                 true));
             this.TouchSensitivity.Items.Add(new MultiValueItem(
                 "High",
-                AppResources.NwwpDisplaytouchsettingsTouchOptionOnText.ToString().ToLower(),
+                AppResources.NwwpDisplaytouchsettingsTouchOptionOnText.ToLower(),
                 this.TOUCH_SENSITIVITY_HIGH,
                 AppResources.NwwpDisplaytouchsettingsTouchNoteOnText,
                 false));
