@@ -78,9 +78,9 @@ namespace Nokia.TouchSettings
             // Resize fonts to better fit on 1080P display
             object value;
             // TryGetValue returns false where the property is unavailable, and then fonts keep
-            // their XAML sizes. The cast to Size is reached only when ret is true.
-            bool ret = DeviceExtendedProperties.TryGetValue("PhysicalScreenResolution", out value);
-            if (ret && (Size)value == new Size(1080, 1920)) //apply this change only for 1080P resolution devices
+            // their XAML sizes. The cast to Size is reached only when resolutionFound is true.
+            bool resolutionFound = DeviceExtendedProperties.TryGetValue("PhysicalScreenResolution", out value);
+            if (resolutionFound && (Size)value == new Size(1080, 1920)) //apply this change only for 1080P resolution devices
             {
                 ResizeFonts();
             }
