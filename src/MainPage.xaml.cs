@@ -279,7 +279,7 @@ namespace Nokia.TouchSettings
                 if (App.Native.RegistryValueExists(this.TOUCH_IMPROVED_KEY, this.SENSITIVITY_ENABLED))
                 {
                     SetupTouchSensitivity();
-                    // The items must be filled in before Initialize, which presumably matches the
+                    // The items must be filled in before Initialize, which matches the
                     // stored value against them.
                     this.TouchSensitivity.Initialize();
                     this.TouchSensitivity.Visibility = System.Windows.Visibility.Visible;
